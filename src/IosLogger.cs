@@ -1,0 +1,22 @@
+using UnityEngine;
+
+
+public class IosLogger
+{
+    static Application.LogCallback gg;
+
+	public IosLogger()
+    {
+    }
+
+	public static void RegisterLogger()
+    {
+        #if !UNITY_EDITOR
+        Application.logMessageReceived += LogToiOS;
+        #endif
+    }
+
+    public static void LogToiOS(string logString, string stackTrace, LogType type)
+    {
+    }
+}
