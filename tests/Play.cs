@@ -32,6 +32,20 @@ public sealed class Play : IDisposable {
 		scene.Launch ();
 	}
 
+	// A second start, hours after the first one, on its prefs as change leaves them.
+	public static Play Restart (float hours, Action change = null) {
+		string prefs;
+		using (Play first = new Play ()) {
+			prefs = first.prefs;
+		}
+		return new Play (prefs, () => {
+			PlayerPrefs.SetFloat ("LastLaunch", PlayerPrefs.GetFloat ("LastLaunch") - hours * 3600f);
+			if (change != null) {
+				change ();
+			}
+		});
+	}
+
 	public UIController ui { get { return scene.ui; } }
 	public Bridge bridge { get { return scene.bridge; } }
 	public Ball ball { get { return scene.ball; } }

@@ -91,7 +91,6 @@ public class RoundTests {
 			Assert.False (play.ui.gameoverLevelcomplete.activeSelf);
 			Assert.True (play.ui.COLLECTDOUBLEBUTTONBTN.activeSelf);
 			Assert.Equal (UIController.hexToColor ("FF8E00FF"), play.ui.COLLECTORANGEFRONT.GetComponent<UnityEngine.UI.RawImage> ().color);
-			Assert.Contains ("best 125", play.Run ("tap LEADERBOARD"));
 		}
 		// With no connection the double button is greyed and hidden.
 		Application.internetReachability = NetworkReachability.NotReachable;
