@@ -9,15 +9,12 @@ using System.IO;
 namespace UnityEngine {
 	public enum LogType {
 		Error,
-		Assert,
 		Warning,
-		Log,
-		Exception
+		Log
 	}
 
 	public enum NetworkReachability {
 		NotReachable,
-		ReachableViaCarrierDataNetwork,
 		ReachableViaLocalAreaNetwork
 	}
 

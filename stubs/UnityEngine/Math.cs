@@ -41,7 +41,6 @@ namespace UnityEngine {
 
 		public override bool Equals (object other) { return other is Vector3 && this == (Vector3) other; }
 		public override int GetHashCode () { return HashCode.Combine (x, y, z); }
-		public override string ToString () { return "(" + x + ", " + y + ", " + z + ")"; }
 	}
 
 	public struct Quaternion {

@@ -129,7 +129,6 @@ namespace UnityEngine {
 	}
 
 	public enum RigidbodyConstraints {
-		None = 0,
 		FreezeRotation = 112
 	}
 
