@@ -650,11 +650,11 @@ public class UIController : MonoBehaviour {
 	}
 
 	public void selectCharacter(int selected){
-		shop_vehicle_selected [selected].SetActive (true);
 		shop_vehicle_selected [characterid].SetActive (false);
+		shop_vehicle_selected [selected].SetActive (true);
 
-		vehicles [selected].SetActive (true);
 		vehicles [characterid].SetActive (false);
+		vehicles [selected].SetActive (true);
 		characterid = selected;
 		PlayerPrefs.SetInt ("characterid", characterid);
 	}

@@ -80,6 +80,10 @@ public class FeatureTests {
 			Assert.Equal (-273f, play.ui.myShop.transform.localPosition.y);
 			Assert.True (play.ui.myShopShell.activeSelf);
 			Assert.False (play.ui.myShopButton.activeSelf);
+			// Selecting the ball in use keeps it.
+			play.Run ("ball 0");
+			Assert.True (play.ui.vehicles[0].activeSelf);
+			Assert.True (play.ui.shop_vehicle_selected[0].activeSelf);
 			play.Run ("ball 2");
 			Assert.True (play.ui.vehicles[2].activeSelf);
 			Assert.False (play.ui.vehicles[0].activeSelf);
