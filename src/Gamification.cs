@@ -34,7 +34,7 @@ public static class Gamification
             {
                 var levelMaxJumpDistance = maxJumpDistance;
                 // Through level 4 limits grow 5% per level, then by a flat 250; example: 250
-                // becomes 263.
+                // becomes 262.
                 maxJumpDistance = value <= manualDistanceAdditionLevelLimit ? Mathf.Round(levelMaxJumpDistance * 1.05f) : levelMaxJumpDistance + manualDistanceAddition;
 
                 var levelMaxBounceJumpDistance = maxBounceJumpDistance;
