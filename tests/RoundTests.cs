@@ -131,8 +131,16 @@ public class RoundTests {
 		using (Play play = new Play ()) {
 			Gamification.maxJumpDistance = 400f;
 			play.Run ("wait 0.5");
-			play.Run ("tap START");
+			UnityPlayer.Tap (play.ui.STARTBUTTON);
+			play.ui.startGame ();
+			while (play.ball.didGameStart) {
+				UnityPlayer.Frame ();
+			}
+			// The banner until the end screen's popup.
 			Assert.True (play.bridge.isLevelComplete);
+			Assert.True (play.ui.gameoverLevelcomplete.activeSelf);
+			play.scene.Settle ();
+			Assert.False (play.ui.gameoverLevelcomplete.activeSelf);
 			Assert.True (play.ui.CONFETTI.activeSelf);
 			Assert.True (play.ui.BADGES.activeSelf);
 			// Confetti for 3 s after the reset at 1.5 s.
