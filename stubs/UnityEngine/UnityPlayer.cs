@@ -65,7 +65,6 @@ namespace UnityEngine {
 					o.transform.position = o.transform.position + body.velocity * step;
 				}
 			}
-			Wake ();
 			foreach (MonoBehaviour b in Behaviours ()) {
 				Call (b, "Update");
 			}
