@@ -3,7 +3,6 @@
 using System;
 using System.Collections;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 
 public class iTween : MonoBehaviour {
@@ -48,13 +47,7 @@ public class iTween : MonoBehaviour {
 		if (args.ContainsKey ("y")) {
 			Y = value;
 		} else {
-			foreach (Component c in gameObject.components.ToArray ()) {
-				MethodInfo method = c.GetType ().GetMethod ((string) args["onupdate"], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-				if (method != null) {
-					Type type = method.GetParameters ()[0].ParameterType;
-					method.Invoke (c, new object[] { type == typeof (int) ? (object) (int) Math.Round (value) : value });
-				}
-			}
+			gameObject.SendMessage ((string) args["onupdate"], value);
 		}
 		if (t >= 1f) {
 			UnityPlayer.Removed (this);

@@ -125,11 +125,17 @@ namespace UnityEngine {
 			running = false;
 		}
 
+		// A float goes to an int parameter rounded, as iTween's values do.
 		internal static void Call (Component target, string methodName, object value = null) {
 			MethodInfo method = target.GetType ().GetMethod (methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-			if (method != null) {
-				method.Invoke (target, BindingFlags.DoNotWrapExceptions, null, method.GetParameters ().Length == 1 ? new object[] { value } : null, null);
+			if (method == null) {
+				return;
 			}
+			ParameterInfo[] parameters = method.GetParameters ();
+			if (parameters.Length == 1 && parameters[0].ParameterType == typeof (int) && value is float) {
+				value = (int) Math.Round ((float) value);
+			}
+			method.Invoke (target, BindingFlags.DoNotWrapExceptions, null, parameters.Length == 1 ? new object[] { value } : null, null);
 		}
 	}
 }
