@@ -336,6 +336,9 @@ public class Ball : MonoBehaviour {
 				bounceCount--;
 				flightData.maxDistance *= bounceRate;
 				flightData.startVelocity.z = flightData.maxDistance / flightData.totalFrames * 60f;
+				flightData.maxAngle = flightData.startAngle + (flightData.maxDistance / (2f * radius * 3.1415927f) * 3.1415927f * 2f);
+				flightData.maxAngleDegree = flightData.maxAngle * 180f / 3.1415927f;
+				bounce = false;
 			}
 			float angle = contactSimulator.Contact (contacter.localPosition, rotation);
 			bool isInside = angle > 135f && angle <= 270f;

@@ -190,9 +190,9 @@ public static class Gamification
     static float TimeInSeconds()
     {
         var offset = new DateTime(2018, 4, 1, 0, 0, 0, DateTimeKind.Utc);
-        // Local time measured from a fixed UTC instant; a float holds whole seconds only to about
+        // UTC time measured from a fixed UTC instant; a float holds whole seconds only to about
         // 16.7 million, so later values lose precision.
-        return Mathf.Round((float)(DateTime.Now - offset).TotalSeconds);
+        return Mathf.Round((float)(DateTime.UtcNow - offset).TotalSeconds);
     }
 
     public static float BallSpeed()

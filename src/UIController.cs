@@ -227,12 +227,12 @@ public class UIController : MonoBehaviour {
 
 	/// <summary>
 	/// The event argument is ignored; availability and connectivity are queried again. Only the
-	/// offline popup is refreshed here.
+	/// offline popup is refreshed here, while its earnings wait to be collected.
 	/// </summary>
 	private void OnRewardedVideoAvailabilityChanged(bool aval)
 	{
 		
-		if (moneyPopupType == MoneyPopupType.Offline) {
+		if (COLLECTBUTTONBTNOFFLINE.activeSelf && moneyPopupType == MoneyPopupType.Offline) {
 			if (Utilities.isConnected () && sdkHandler.IsRewardedVideoAvailable ()) {
 				COLLECTORANGEFRONT.GetComponent<RawImage> ().color = hexToColor ("FF8E00FF");
 				COLLECTORANGEBACK.GetComponent<RawImage> ().color = hexToColor ("B66600FF");
@@ -240,6 +240,7 @@ public class UIController : MonoBehaviour {
 			} else {
 				COLLECTORANGEFRONT.GetComponent<RawImage> ().color = hexToColor ("DDDAD7FF");
 				COLLECTORANGEBACK.GetComponent<RawImage> ().color = hexToColor ("ECECECFF");
+				COLLECTDOUBLEBUTTONBTNOFFLINE.SetActive (false);
 			}
 		}
 	}
@@ -843,6 +844,7 @@ public class UIController : MonoBehaviour {
 		Gamification.SaveOfflineEarning (OfflineEarning);
 
 		COLLECTBUTTONBTNOFFLINE.SetActive (false);
+		COLLECTDOUBLEBUTTONBTNOFFLINE.SetActive (false);
 		COINS.SetActive (true);
 
 		ht9 = new Hashtable ();

@@ -65,6 +65,23 @@ public class CollisionTests {
 	}
 
 	[Fact]
+	public void APendingBounceTakesOneChargeWhenTheBallHitsTheRing () {
+		using (Play play = Flying (3)) {
+			Ball ball = play.ball;
+			ball.gameObject.SendMessage ("OnCollisionEnter", Hit ("Ground", Contact (ball, -0.5f, 0f)));
+			ball.bounce = true;
+			ball.gameObject.SendMessage ("OnCollisionEnter", Hit ("Ground", Contact (ball, -0.5f, 0f)));
+			Assert.Equal (2, ball.bounceCount);
+			Assert.False (ball.bounce);
+			// The next jump takes no second charge.
+			do {
+				UnityPlayer.Frame ();
+			} while (ball.flightData.currentFrame > 0);
+			Assert.Equal (2, ball.bounceCount);
+		}
+	}
+
+	[Fact]
 	public void ContactAheadReleasesTheBallWithAPush () {
 		using (Play play = Flying (10)) {
 			play.ball.gameObject.SendMessage ("OnCollisionEnter", Hit ("Ground", Contact (play.ball, 0f, 0.5f)));

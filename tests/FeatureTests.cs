@@ -61,6 +61,8 @@ public class FeatureTests {
 			Assert.True (play.ui.COLLECTOFFLINEFORCE.activeSelf);
 			UnityPlayer.Tap (play.ui.COLLECTBUTTONBTNOFFLINE);
 			Assert.Equal (180, PlayerPrefs.GetInt ("Coins"));
+			// Collected once, the earnings can no longer be doubled.
+			Assert.False (play.ui.COLLECTDOUBLEBUTTONBTNOFFLINE.activeSelf);
 			for (int i = 0; i < 60; i++) {
 				UnityPlayer.Frame ();
 			}
@@ -70,6 +72,9 @@ public class FeatureTests {
 			Assert.False (play.ui.COLLECTBUTTON.activeSelf);
 			Assert.False (play.ui.COLLECTOFFLINEFORCE.activeSelf);
 			Assert.True (play.ui.THISJUMPTEXT.activeSelf);
+			play.Run ("video off");
+			play.Run ("video on");
+			Assert.False (play.ui.COLLECTDOUBLEBUTTONBTNOFFLINE.activeSelf);
 		}
 	}
 
