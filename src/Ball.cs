@@ -233,7 +233,7 @@ public class Ball : MonoBehaviour {
 		flightData.startVelocity = Vector3.zero;
 		flightData.startVelocity.z = jumpSpeeds [0];
 		jumpSpeeds.RemoveAt (0);
-		flightData.startVelocity.x = Mathf.Atan (arrowRotation / 2f * 3.1415927f / 180f) * flightData.startVelocity.z;
+		flightData.startVelocity.x = Mathf.Atan (arrowRotation / 2f * Mathf.PI / 180f) * flightData.startVelocity.z;
 
 		flightData.currentTime = 0f;
 		flightData.currentFrame = 0;
@@ -284,9 +284,9 @@ public class Ball : MonoBehaviour {
 		flightData.currentAngle = flightData.startAngle;
 		// Arc length is turned into radians as distance / radius, and the angle is accumulated
 		// across jumps.
-		flightData.maxAngle = flightData.startAngle + (flightData.maxDistance / (2f * radius * 3.1415927f) * 3.1415927f * 2f);
-		flightData.currentAngleDegree = flightData.currentAngle * 180f / 3.1415927f;
-		flightData.maxAngleDegree = flightData.maxAngle * 180f / 3.1415927f;
+		flightData.maxAngle = flightData.startAngle + (flightData.maxDistance / (2f * radius * Mathf.PI) * Mathf.PI * 2f);
+		flightData.currentAngleDegree = flightData.currentAngle * 180f / Mathf.PI;
+		flightData.maxAngleDegree = flightData.maxAngle * 180f / Mathf.PI;
 	}
 
 	private void HideBounceEffect () {
@@ -336,8 +336,8 @@ public class Ball : MonoBehaviour {
 				bounceCount--;
 				flightData.maxDistance *= bounceRate;
 				flightData.startVelocity.z = flightData.maxDistance / flightData.totalFrames * 60f;
-				flightData.maxAngle = flightData.startAngle + (flightData.maxDistance / (2f * radius * 3.1415927f) * 3.1415927f * 2f);
-				flightData.maxAngleDegree = flightData.maxAngle * 180f / 3.1415927f;
+				flightData.maxAngle = flightData.startAngle + (flightData.maxDistance / (2f * radius * Mathf.PI) * Mathf.PI * 2f);
+				flightData.maxAngleDegree = flightData.maxAngle * 180f / Mathf.PI;
 				bounce = false;
 			}
 			float angle = contactSimulator.Contact (contacter.localPosition, rotation);
@@ -404,7 +404,7 @@ public class Ball : MonoBehaviour {
 			flightData.currentAngle = flightData.startAngle + f * (flightData.maxAngle - flightData.startAngle);
 			flightData.currentDistance = flightData.currentTime / flightData.flightTime * flightData.maxDistance;
 
-			flightData.currentAngleDegree = flightData.currentAngle * 180f / 3.1415927f;
+			flightData.currentAngleDegree = flightData.currentAngle * 180f / Mathf.PI;
 			// Uses the ghost position from the previous frame.
 			flightData.currentHeight = Utilities.Distance (ghostBall, Vector3.zero) - radius;
 			rotator = new Vector3 (0f, radius * Mathf.Cos (flightData.currentAngle), radius * Mathf.Sin (flightData.currentAngle));
@@ -446,7 +446,7 @@ public class Ball : MonoBehaviour {
 
 		velocity = rB.velocity;
 
-		rotation = Mathf.Atan2 (transform.position.z, transform.position.y) * 180f / 3.1415927f;
+		rotation = Mathf.Atan2 (transform.position.z, transform.position.y) * 180f / Mathf.PI;
 		if (bridge.uiController.is_particleon) {
 			particleEffect.localRotation = Quaternion.Euler (new Vector3 (rotation + 180f, 0f, 0f));
 		}
@@ -501,7 +501,7 @@ public class Ball : MonoBehaviour {
 		}
 		camera.transform.localRotation = Quaternion.Euler (new Vector3 (cameraRotation, 0f, 0f));
 		if (releasedFromAll) {
-			camContainer.localRotation = Quaternion.Euler (new Vector3 (onAngle + Mathf.Atan2 (transform.position.z, transform.position.y) * 180f / 3.1415927f, 0f, 0f));
+			camContainer.localRotation = Quaternion.Euler (new Vector3 (onAngle + Mathf.Atan2 (transform.position.z, transform.position.y) * 180f / Mathf.PI, 0f, 0f));
 		}
 
 		// The run ends once the released ball has nearly stopped. didGameStart is cleared first,
@@ -519,7 +519,7 @@ public class Ball : MonoBehaviour {
 	}
 
 	float DistanceForAngle (float angle) {
-		return 2f * radius * 3.1415927f * (angle / 360f);
+		return 2f * radius * Mathf.PI * (angle / 360f);
 	}
 	float CurrentDistance () {
 		return DistanceForAngle (lap * 360f + rotation);

@@ -13,7 +13,7 @@ public class ContactSimulator : MonoBehaviour {
 		ball.localRotation = Quaternion.Euler (Vector3.zero);
 		cP.localPosition = contactPos;
 		ball.localRotation = Quaternion.Euler (new Vector3 (-rotation, 0f, 0f));
-		contactAngle = Mathf.Atan2 (cP.position.z, cP.position.y) * 180f / 3.1415927f;
+		contactAngle = Mathf.Atan2 (cP.position.z, cP.position.y) * 180f / Mathf.PI;
 		if (contactAngle < 0f) {
 			contactAngle += 360f;
 		}

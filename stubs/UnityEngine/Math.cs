@@ -89,6 +89,7 @@ namespace UnityEngine {
 	}
 
 	public static class Mathf {
+		public const float PI = (float) Math.PI;
 		// Halves round to the even neighbour, as .NET's Math.Round does.
 		public static float Round (float f) { return (float) Math.Round (f); }
 		public static float Abs (float f) { return Math.Abs (f); }
