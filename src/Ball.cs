@@ -144,7 +144,7 @@ public class Ball : MonoBehaviour {
 	public void Go (float distance) {
 		// Speed grows with the square root of distance and by 2.5 percent per level; above level
 		// 15 each extra level adds 0.6 s to the flight time, which slows the speed again.
-		float speed = Mathf.Sqrt (distance / 2f) * (6f * Mathf.Pow (1.025f, (float) Gamification.level));
+		float speed = Mathf.Sqrt (distance / 2f) * (6f * Mathf.Pow (1.025f, Gamification.level));
 		if (Gamification.level > 15) {
 			float time = distance / speed;
 			time += (Gamification.level - 15) * 0.6f;
@@ -393,7 +393,7 @@ public class Ball : MonoBehaviour {
 			flightData.currentTime = flightData.currentFrame / 60f;
 			flightData.isRising = flightData.currentTime < flightData.flightTime / 2f;
 
-			float f = (float) flightData.currentFrame / (float) flightData.totalFrames;
+			float f = (float) flightData.currentFrame / flightData.totalFrames;
 			if (flightData.firstJump && camera.fieldOfView < 70f) {
 				camera.fieldOfView = 60f + f * 20f;
 			}

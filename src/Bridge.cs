@@ -96,10 +96,10 @@ public class Bridge : MonoBehaviour {
 	// Update UI based on information that is stored in gamification
 	public void UpdateUI () {
 		coinsTxt.text = "$" + Gamification.coins;
-		int engineUpgradePrice = (Gamification.UpgradePrice(UpgradeType.Engine));
-		int speedUpgradePrice = (Gamification.UpgradePrice(UpgradeType.Speed));
-		int tireUpgradePrice = (Gamification.UpgradePrice(UpgradeType.Tire));
-		int offlineUpgradePrice = (Gamification.UpgradePrice(UpgradeType.Offline));
+		int engineUpgradePrice = Gamification.UpgradePrice(UpgradeType.Engine);
+		int speedUpgradePrice = Gamification.UpgradePrice(UpgradeType.Speed);
+		int tireUpgradePrice = Gamification.UpgradePrice(UpgradeType.Tire);
+		int offlineUpgradePrice = Gamification.UpgradePrice(UpgradeType.Offline);
 
 
 		// Price widths are bucketed, so 9,999 gets size 27, 10,000 gets 23, and 100,000 or more

@@ -46,7 +46,7 @@ public class Flight
         flightTotalDuration = CalculateFlightDuration();
         // Average frame rate since startup, taken from Unity's frame counter and clock; Time.time
         // is zero on the first frame, so a flight built then gets an infinite rate.
-        fps = (float)Time.frameCount / Time.time;
+        fps = Time.frameCount / Time.time;
         startFrame = Time.frameCount;
         // Frame count is rounded from duration times the measured frame rate; at 60 fps an 8 s
         // flight spans 480 frames.

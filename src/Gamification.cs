@@ -32,13 +32,11 @@ public static class Gamification
             // in memory and does not save it.
             if (value > _level)
             {
-                var levelMaxJumpDistance = maxJumpDistance;
                 // Through level 4 limits grow 5% per level, then by a flat 250; example: 250
                 // becomes 262.
-                maxJumpDistance = value <= manualDistanceAdditionLevelLimit ? Mathf.Round(levelMaxJumpDistance * 1.05f) : levelMaxJumpDistance + manualDistanceAddition;
+                maxJumpDistance = value <= manualDistanceAdditionLevelLimit ? Mathf.Round(maxJumpDistance * 1.05f) : maxJumpDistance + manualDistanceAddition;
 
-                var levelMaxBounceJumpDistance = maxBounceJumpDistance;
-                maxBounceJumpDistance = value <= manualDistanceAdditionLevelLimit ? Mathf.Round(levelMaxBounceJumpDistance * 1.05f) : levelMaxBounceJumpDistance + manualDistanceAddition;
+                maxBounceJumpDistance = value <= manualDistanceAdditionLevelLimit ? Mathf.Round(maxBounceJumpDistance * 1.05f) : maxBounceJumpDistance + manualDistanceAddition;
                 PlayerPrefs.SetInt("Level", value);
             }
             _level = value;
@@ -172,8 +170,7 @@ public static class Gamification
         {
             gettedOfflineScore = 0f;
         }
-        float offlineCoins = Mathf.Round(gettedOfflineScore * maxOfflineEarning);
-        return (int)Mathf.Round(offlineCoins);
+        return (int)Mathf.Round(gettedOfflineScore * maxOfflineEarning);
     }
 
     public static void SaveOfflineEarning(int price)
@@ -337,7 +334,7 @@ public static class Gamification
         var price = UpgradePrice(type);
         // From one million up, prices show in millions to three decimals, so 1234567 becomes
         // "$1.235M".
-        string priceString = price >= 1000000 ? (Math.Round((double)price / 1000000.0, 3)).ToString() + "M" : price.ToString();
+        string priceString = price >= 1000000 ? Math.Round(price / 1000000.0, 3).ToString() + "M" : price.ToString();
         return "$" + priceString;
     }
 

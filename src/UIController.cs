@@ -153,7 +153,7 @@ public class UIController : MonoBehaviour {
 	void Awake(){
 		GP_PRIVACY.SetActive(true);
 
-		var asp = (float)Screen.width / (float)Screen.height;
+		var asp = (float)Screen.width / Screen.height;
 
 		// Wider screens scale by height instead. A 1080x1920 screen (0.5625) keeps the scaler
 		// setting, while 1536x2048 (0.75) switches it.
