@@ -393,15 +393,15 @@ public class Ball : MonoBehaviour {
 			flightData.currentTime = flightData.currentFrame / 60f;
 			flightData.isRising = flightData.currentTime < flightData.flightTime / 2f;
 
-			float f = (float) flightData.currentFrame / flightData.totalFrames;
+			float flightProgress = (float) flightData.currentFrame / flightData.totalFrames;
 			if (flightData.firstJump && camera.fieldOfView < 70f) {
-				camera.fieldOfView = 60f + f * 20f;
+				camera.fieldOfView = 60f + flightProgress * 20f;
 			}
 			if (flightData.firstJump && platform.gameObject.activeSelf && flightData.currentFrame > 30) {
 				platform.gameObject.SetActive (false);
 			}
 
-			flightData.currentAngle = flightData.startAngle + f * (flightData.maxAngle - flightData.startAngle);
+			flightData.currentAngle = flightData.startAngle + flightProgress * (flightData.maxAngle - flightData.startAngle);
 			flightData.currentDistance = flightData.currentTime / flightData.flightTime * flightData.maxDistance;
 
 			flightData.currentAngleDegree = flightData.currentAngle * 180f / Mathf.PI;

@@ -170,15 +170,15 @@ public class Flight
         }
         else if (jumpDistance <= 5000)
         {
-            float distance_remainder = Mathf.Floor((jumpDistance - 1) / 1000f) * 1000f;
-            duration = distance_remainder / Gamification.VelocityForJumpDistance(jumpDistance);
+            float wholeThousandsDistance = Mathf.Floor((jumpDistance - 1) / 1000f) * 1000f;
+            duration = wholeThousandsDistance / Gamification.VelocityForJumpDistance(jumpDistance);
         }
         else if (jumpDistance <= 10000f)
         {
             // From 7001 to 10000 duration is 8 + (floor((d - 1)/1000) - 6) seconds; up to 7000 it
             // is 8 plus the part above 6000 in thousands, so 6500 gives 8.5 s.
-            float distance_remainder = Mathf.Floor((jumpDistance - 1) / 1000f);
-            duration = 8f + (distance_remainder - 6f);
+            float wholeThousands = Mathf.Floor((jumpDistance - 1) / 1000f);
+            duration = 8f + (wholeThousands - 6f);
             if (jumpDistance <= 7000f)
             {
                 duration = 8f + (jumpDistance - 6000f) / 1000f;

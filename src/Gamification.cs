@@ -161,16 +161,16 @@ public static class Gamification
         float previousTime = PlayerPrefs.GetFloat("LastLaunch");
         // Full offline earnings need two hours away; the fraction is clamped to 0..1, so a clock
         // set back gives nothing. One hour with cap 80 gives 40 coins.
-        float gettedOfflineScore = (currentTime - previousTime) / (2 * 3600);
-        if (gettedOfflineScore > 1)
+        float offlineFraction = (currentTime - previousTime) / (2 * 3600);
+        if (offlineFraction > 1)
         {
-            gettedOfflineScore = 1;
+            offlineFraction = 1;
         }
-        if (gettedOfflineScore < 0)
+        if (offlineFraction < 0)
         {
-            gettedOfflineScore = 0f;
+            offlineFraction = 0f;
         }
-        return (int)Mathf.Round(gettedOfflineScore * maxOfflineEarning);
+        return (int)Mathf.Round(offlineFraction * maxOfflineEarning);
     }
 
     public static void SaveOfflineEarning(int price)
@@ -366,8 +366,8 @@ public static class Gamification
         if (jumpDistance <= 5000)
         {
             // From 1001 to 5000 speed is the next thousand up divided by 10: 2500 gives 300.
-            float upperBordeer = Mathf.Ceil(jumpDistance / 1000f) * 1000;
-            return upperBordeer / 10f;
+            float upperBorder = Mathf.Ceil(jumpDistance / 1000f) * 1000;
+            return upperBorder / 10f;
         }
         return 500;
     }

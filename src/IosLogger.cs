@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class IosLogger
 {
-    static Application.LogCallback gg;
+    static Application.LogCallback logCallback;
 
 	public IosLogger()
     {
