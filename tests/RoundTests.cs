@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Jobs 1 to 4 through the example's scene: launch, aim and launch, round end, collect.
+// Launch, aim and launch, round end and collect, through the example's scene.
 public class RoundTests {
 	[Fact]
 	public void FirstLaunchShowsTheDefaults () {
